@@ -82,9 +82,12 @@ namespace ExcelUtility
                 colIndex++;
             }
 
-            // If colCount is 1 this merges a single cell, and with 0 the range is reversed.
-            CellRangeAddress region = new CellRangeAddress(rowIndex, rowIndex, 1, colCount);
-            sheet.AddMergedRegion(region);
+            // A merged region needs two or more cells, so one column is left unmerged.
+            if (colCount > 1)
+            {
+                CellRangeAddress region = new CellRangeAddress(rowIndex, rowIndex, 1, colCount);
+                sheet.AddMergedRegion(region);
+            }
         }
 
 
@@ -96,7 +99,6 @@ namespace ExcelUtility
             if (filters == null || !filters.Any())
                 return;
 
-            // filterStyle is created but never assigned to the filter cells.
             ICellStyle filterStyle = workbook.CreateCellStyle();
             filterStyle.Alignment = HorizontalAlignment.Left;
 
@@ -106,9 +108,13 @@ namespace ExcelUtility
                 ICell cell = row.CreateCell(1);
 
                 cell.SetCellValue(filter);
+                cell.CellStyle = filterStyle;
 
-                CellRangeAddress region = new CellRangeAddress(rowIndex, rowIndex, 1, colCount);
-                sheet.AddMergedRegion(region);
+                if (colCount > 1)
+                {
+                    CellRangeAddress region = new CellRangeAddress(rowIndex, rowIndex, 1, colCount);
+                    sheet.AddMergedRegion(region);
+                }
 
                 rowIndex++;
             }
@@ -123,7 +129,7 @@ namespace ExcelUtility
             cell.SetCellValue(value);
         }
 
-        protected void WriteCellValue(int value, IRow row, int colIndex, ICellStyle style)
+        protected void WriteCellValue(long value, IRow row, int colIndex, ICellStyle style)
         {
             ICell cell = row.CreateCell(colIndex);
             cell.CellStyle = style;

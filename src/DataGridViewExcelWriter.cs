@@ -150,11 +150,11 @@ namespace ExcelUtility
                 foreach (DataGridViewCell cell in dataGridViewRow.Cells)
                 {
                     // Auto-sizes columns once, on sheet row 10, or for grids with fewer than ten
-                    // rows on the row equal to RowCount minus 4. This uses the grid column index,
-                    // which can differ from the sheet column.
+                    // rows on the row equal to RowCount minus 4, sizing the sheet column that the
+                    // value goes to.
                     if (rowIndex == 10 || grid.RowCount < 10 && rowIndex == grid.RowCount-4)
                     {
-                        sheet.AutoSizeColumn(cell.ColumnIndex);
+                        sheet.AutoSizeColumn(colIndex);
                     }
 
                     if (grid.Columns[cell.ColumnIndex].Visible)
@@ -167,7 +167,7 @@ namespace ExcelUtility
                         {
                             if (DataTypeAnalyzer.IsIntegerType(cell.ValueType))
                             {
-                                WriteCellValue(Convert.ToInt32(cell.Value), row, colIndex, styles[styleIndex]);
+                                WriteCellValue(Convert.ToInt64(cell.Value), row, colIndex, styles[styleIndex]);
                             }
                             else if (DataTypeAnalyzer.IsDecimalType(cell.ValueType))
                             {

@@ -10,10 +10,6 @@ namespace ExcelUtility
     /// </summary>
     public class DataTypeAnalyzer
     {
-        /// <summary>
-        /// Int64 is listed here, yet callers convert it with Convert.ToInt32, which overflows above
-        /// 2,147,483,647.
-        /// </summary>
         public static Type[] IntegerTypes = new Type[]
         {
             typeof(Int32),

@@ -195,9 +195,7 @@ namespace ExcelUtility
 
                             if (DataTypeAnalyzer.IsIntegerType(valueType))
                             {
-                                // Int64 values beyond the Int32 range make Convert.ToInt32 throw
-                                // OverflowException.
-                                WriteCellValue(Convert.ToInt32(val), row, colIndex, styles[colIndex - 1]);
+                                WriteCellValue(Convert.ToInt64(val), row, colIndex, styles[colIndex - 1]);
                             }
                             else if (DataTypeAnalyzer.IsDecimalType(valueType))
                             {
