@@ -150,7 +150,6 @@ namespace ExcelUtility.Tests
             {
                 DataGridViewTextBoxColumn column = new DataGridViewTextBoxColumn
                 {
-                    Name = "c" + c,
                     HeaderText = "c" + c,
                     ValueType = types[c]
                 };
