@@ -82,7 +82,15 @@ namespace ExcelUtility
                 colIndex++;
             }
 
-            // A merged region needs two or more cells, so one column is left unmerged.
+            mergeColumns(rowIndex, colCount);
+        }
+
+        /// <summary>
+        /// Merges sheet columns 1 to colCount on the row; a merged region needs two or more cells,
+        /// so one column is left unmerged.
+        /// </summary>
+        private void mergeColumns(int rowIndex, int colCount)
+        {
             if (colCount > 1)
             {
                 CellRangeAddress region = new CellRangeAddress(rowIndex, rowIndex, 1, colCount);
@@ -110,11 +118,7 @@ namespace ExcelUtility
                 cell.SetCellValue(filter);
                 cell.CellStyle = filterStyle;
 
-                if (colCount > 1)
-                {
-                    CellRangeAddress region = new CellRangeAddress(rowIndex, rowIndex, 1, colCount);
-                    sheet.AddMergedRegion(region);
-                }
+                mergeColumns(rowIndex, colCount);
 
                 rowIndex++;
             }
