@@ -25,6 +25,7 @@ namespace ExcelUtility
             , List<string> filters, bool removeLastRow)
         {
             workbook = new XSSFWorkbook();
+            boldFont = null;
             sheet = workbook.CreateSheet("Plan1");
 
             // Remover linhas do Grid
@@ -150,16 +151,17 @@ namespace ExcelUtility
                 foreach (DataGridViewCell cell in dataGridViewRow.Cells)
                 {
                     // Auto-sizes columns once, on sheet row 10, or for grids with fewer than ten
-                    // rows on the row equal to RowCount minus 4, sizing the sheet column that the
-                    // value goes to.
-                    if (rowIndex == 10 || grid.RowCount < 10 && rowIndex == grid.RowCount-4)
+                    // rows on the grid row equal to RowCount minus 4, sizing the sheet column that
+                    // the value goes to.
+                    if (rowIndex == 10 || grid.RowCount < 10 && dataGridViewRow.Index == grid.RowCount-4)
                     {
                         sheet.AutoSizeColumn(colIndex);
                     }
 
                     if (grid.Columns[cell.ColumnIndex].Visible)
                     {
-                        if (cell.Value == null)
+                        // A bound data source gives DBNull for its nulls.
+                        if (cell.Value == null || cell.Value == DBNull.Value)
                         {
                             WriteCellValue(string.Empty, row, colIndex, styles[styleIndex]);
                         }

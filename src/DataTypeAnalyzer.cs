@@ -5,8 +5,7 @@ using System.Linq;
 namespace ExcelUtility
 {
     /// <summary>
-    /// Type lists matched by exact Type; nullable forms count only where listed, so int? is an
-    /// integer but long? and double? are not.
+    /// Type lists matched by exact Type, so a nullable form counts only where it is listed.
     /// </summary>
     public class DataTypeAnalyzer
     {
@@ -15,7 +14,9 @@ namespace ExcelUtility
             typeof(Int32),
             typeof(Int64),
             typeof(Int16),
-            typeof(Int32?)
+            typeof(Int32?),
+            typeof(Int64?),
+            typeof(Int16?)
         };
 
         public static Type[] StringTypes = new Type[]
@@ -34,16 +35,14 @@ namespace ExcelUtility
             typeof(TimeSpan)
         };
 
-        /// <summary>
-        /// decimal? is listed but float? and double? are not, so those fall through to the string
-        /// or empty branches.
-        /// </summary>
         public static Type[] DecimalTypes = new Type[]
         {
             typeof(Decimal),
             typeof(float),
             typeof(double),
-            typeof(decimal?)
+            typeof(decimal?),
+            typeof(float?),
+            typeof(double?)
         };
 
         /// <summary>

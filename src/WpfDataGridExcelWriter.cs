@@ -28,6 +28,7 @@ namespace ExcelUtility
             , string subtitle3, List<string> filters)
         {
             workbook = new XSSFWorkbook();
+            boldFont = null;
             sheet = workbook.CreateSheet("Plan1");
 
             // Remover linhas do Grid

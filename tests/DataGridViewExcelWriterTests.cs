@@ -139,6 +139,22 @@ namespace ExcelUtility.Tests
             Assert.Equal(3000000000d, sheet.GetRow(1).GetCell(1).NumericCellValue);
         }
 
+        [Fact]
+        public void NullableColumnsAreWrittenByTheirTypeAndBoundNullsAsEmpty()
+        {
+            DataGridView grid = createGrid(typeof(double?), typeof(long?));
+            grid.Rows.Add(2.5, 3000000000L);
+            grid.Rows.Add(DBNull.Value, DBNull.Value);
+
+            ISheet sheet = export(grid, null, null, null, null, null, false);
+
+            Assert.Equal(2.5, sheet.GetRow(1).GetCell(1).NumericCellValue);
+            Assert.Equal("#,##0.00######", sheet.GetRow(1).GetCell(1).CellStyle.GetDataFormatString());
+            Assert.Equal(3000000000d, sheet.GetRow(1).GetCell(2).NumericCellValue);
+            Assert.Equal(string.Empty, sheet.GetRow(2).GetCell(1).StringCellValue);
+            Assert.Equal(string.Empty, sheet.GetRow(2).GetCell(2).StringCellValue);
+        }
+
         /// <summary>
         /// Mono's cells keep ValueType Object unless the cell template's type is set, so it is set
         /// here as .NET Framework would take it from the column.
