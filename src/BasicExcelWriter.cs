@@ -69,9 +69,8 @@ namespace ExcelUtility
             titleStyle.Alignment = HorizontalAlignment.Center;
             titleStyle.SetFont(BoldFont);
 
-            int colIndex = 1;
             IRow row = sheet.CreateRow(rowIndex);
-            for (int c = 1; c <= colCount; c++)
+            for (int colIndex = 1; colIndex <= colCount; colIndex++)
             {
                 ICell cell = row.CreateCell(colIndex);
                 if (colIndex == 1)
@@ -79,7 +78,6 @@ namespace ExcelUtility
                     cell.SetCellValue(title);
                     cell.CellStyle = titleStyle;
                 }
-                colIndex++;
             }
 
             mergeColumns(rowIndex, colCount);
