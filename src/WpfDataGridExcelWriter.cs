@@ -66,8 +66,7 @@ namespace ExcelUtility
             AutoSizeColumns(visibleColCount);
 
             string fileName = new ExcelFileNameGenerator().Name();
-            // The stream is not closed here; the file handle stays open until the stream is
-            // finalized.
+            // Write closes the stream, as leaveOpen is false.
             FileStream file = new FileStream(fileName, FileMode.Create);
 
             workbook.Write(file, false);
